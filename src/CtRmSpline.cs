@@ -41,7 +41,7 @@ public class CtRmSpline
 
         points[0] = new Vector2();
         points[1] = new Vector2(100f, 0f);
-        // Knot 2 is always 100; knots 3 and 4 range from 110 to 230 and from 165 to 345.
+        // Knot 2 is always 100; knots 3 and 4 range from 110 to 210 and from 165 to 315.
         points[2] = new Vector2(200f, 10f * val + 10 * val);
         points[3] = new Vector2(300f, (UnityEngine.Random.value + 0.1f) * (20 * val) + 20 * val);
         points[4] = new Vector2(400f, (UnityEngine.Random.value + 0.1f) * (30 * val) + 30 * val);

@@ -40,7 +40,7 @@ public class MainBehaviour : MonoBehaviour
     private const string BOTNAME = "examplebot";               // Name of the Twitch bot
     private const string OAUTH_TOKEN = "oauth:<OAUTH_TOKEN>";  // OAuth token for Twitch bot
     private const string CHANNEL = "examplechannel";           // Channel name
-    private const string URL = "irc.chat.twitch.tv";           // Twitch chat url
+    public string URL = "irc.chat.twitch.tv";                  // Twitch chat url
     private const int PORT = 6667;                             // Twitch chat port
 
 
@@ -413,7 +413,7 @@ public class MainBehaviour : MonoBehaviour
             pad = "+";
             camFollow = false;
             race_started = false;
-            if (irc_client.Connected)
+            if (irc_client != null && irc_client.Connected)
             {
                 writer.WriteLine("PRIVMSG #" + "examplechannel :Voittaja on " + fcar.Name + "! The winner is " + fcar.Name + "!");
                 writer.Flush();
