@@ -320,7 +320,6 @@ namespace UnityEngine
         {
             Renderer copy = (Renderer)base.Copy(owner);
             copy.material = new Material { color = material.color };
-            copy.visible = false;
             return copy;
         }
     }
