@@ -5,8 +5,8 @@ using UnityEngine;
 public class CtRmSpline
 {
     /// <summary>
-    /// Knots p0 to p3 run from floor(t) to floor(t)+3, so t must stay within 0 and Length-3, and t
-    /// = 1.5 blends knots 1 and 2 halfway.
+    /// Knots p0 to p3 run from floor(t) to floor(t)+3, so t must stay at 0 or above and under
+    /// Length-3, and t = 1.5 blends knots 1 and 2 halfway.
     /// </summary>
     public static Vector2 getSplinePoint(Vector2[] points, float t)
     {

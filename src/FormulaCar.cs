@@ -81,8 +81,8 @@ public class FormulaCar
 
     public void updateVelocity()
     {
-        // Past the spline end the car keeps its x speed, but anything under 2 is snapped to 0.
-        if (t > tmax)
+        // From the spline end on, the car keeps its x speed, but anything under 2 is snapped to 0.
+        if (t >= tmax)
         {
             var v = _car.GetComponent<Rigidbody2D>().velocity.x;
             v = v < 2f ? 0f : v;
@@ -104,7 +104,7 @@ public class FormulaCar
         this.t = t;
         this.td = td;
         // Catmull-Rom needs one knot before and two after each segment, so N points give t from 0
-        // to N-3.
+        // up to N-3.
         this.tmax = points.Length - 3;
         this.velPoints = points;
     }

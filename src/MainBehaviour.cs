@@ -63,6 +63,7 @@ public class MainBehaviour : MonoBehaviour
 
     private TcpClient irc_client;       // TCP-client (Transmission Control Protocol) for Twitch chat irc
     private StreamReader reader;        // Stream reader for irc socket stream
+    private System.Threading.Tasks.Task<string> next_line;    // Pending read of the next chat line
     private StreamWriter writer;        // Stream writer for irc socket stream
     private bool ignoreCommands = false;            // Determines if we can continue accepting commands regarding raffle
 
@@ -144,8 +145,8 @@ public class MainBehaviour : MonoBehaviour
 
         GameObject goal = Instantiate(maali_prefab);
         Vector3 position = goal.transform.position;
-        // Finish line sits 400 units past the furthest generated grass column, so it appears ahead
-        // of the leading car.
+        // Finish line sits 400 units past the next grass column, so it appears ahead of the
+        // leading car.
         goal.transform.position = new Vector3(distance + 400, position.y, position.z);
 
         goalAdded = true;
@@ -287,14 +288,14 @@ public class MainBehaviour : MonoBehaviour
             cam.transform.position = campos;
 
             float wid = campos.x + 100;
-            // Grass is added only once the view edge is more than one column past the last grass,
-            // keeping about 4-unit spacing.
+            // Grass is added only once the view edge is more than one column past the next grass
+            // column, keeping about 4-unit spacing.
             if (wid - distance > 4.0f)
             {
                 for (float x = distance; x < wid; x += 4.0f)
                 {
                     AddGrass(x);
-                    distance = x;
+                    distance = x + 4.0f;
                 }
             }
         }
@@ -308,10 +309,12 @@ public class MainBehaviour : MonoBehaviour
 
         // Read chat messages.
         string message;
-        // At most one line is read per frame, so a chat burst is drained over several frames.
-        if (irc_client != null && irc_client.Available > 0)
+        // At most one line is read per frame, so a chat burst is drained over several frames. The
+        // read waits on the reader, not the socket, as the reader may already hold the next lines.
+        if (irc_client != null && (next_line ??= reader.ReadLineAsync()).IsCompleted
+            && (message = next_line.Result) != null)
         {
-            message = reader.ReadLine();
+            next_line = null;
             int message_end = message.Length - 1;
             int idx = -1;
 
@@ -473,6 +476,10 @@ public class MainBehaviour : MonoBehaviour
     {
         print("# YHDISTETÄÄN BOTTI CHATTIIN.");
 
+        // A dropped connection is closed before a new one is made.
+        DisconnectTwitch();
+        irc_client = null;
+
         // Connect with TCP protocol
         try
         {
@@ -499,6 +506,7 @@ public class MainBehaviour : MonoBehaviour
             retry_seconds = 0.0;
 
             reader = new StreamReader(irc_client.GetStream());
+            next_line = null;
             writer = new StreamWriter(irc_client.GetStream());
 
             writer.WriteLine("PASS " + OAUTH_TOKEN);                    // Log in

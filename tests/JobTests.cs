@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UIElements;
@@ -174,8 +175,13 @@ public class JobTests : SceneTest
         StartWithChat();
 
         chat.Type("PING");
-
         Assert.True(Until(() => chatLines.Contains("PONG tmi.twitch.tv"), 3));
+
+        // A PING that arrives together with another line is answered too.
+        chat.Type("viewer1 #1E90FF !join");
+        chat.Type("PING");
+        Thread.Sleep(200);
+        Assert.True(Until(() => chatLines.Count(l => l == "PONG tmi.twitch.tv") == 2, 3));
     }
 
     [Fact]

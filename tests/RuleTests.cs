@@ -90,15 +90,17 @@ public class FormulaCarTests : SceneTest
     public void PastTheCurvesEndSpeedsUnderTwoSnapToZero()
     {
         Rigidbody2D body = obj.GetComponent<Rigidbody2D>();
+        // A step of 0.5 lands exactly on the curve's end.
         foreach (float end in new[] { 1.5f, 5f })
-        {
-            car.applyVelSpline(new[] { new Vector2(0f, end), new Vector2(1f, end), new Vector2(2f, end), new Vector2(3f, end) }, 0f, 0.75f);
-            car.updateVelocity();
-            car.updateVelocity();
-            Assert.Equal(end, body.velocity.x, 4);
+            foreach (float td in new[] { 0.75f, 0.5f })
+            {
+                car.applyVelSpline(new[] { new Vector2(0f, end), new Vector2(1f, end), new Vector2(2f, end), new Vector2(3f, end) }, 0f, td);
+                car.updateVelocity();
+                car.updateVelocity();
+                Assert.Equal(end, body.velocity.x, 4);
 
-            car.updateVelocity();
-            Assert.Equal(end < 2f ? 0f : end, body.velocity.x, 4);
-        }
+                car.updateVelocity();
+                Assert.Equal(end < 2f ? 0f : end, body.velocity.x, 4);
+            }
     }
 }
