@@ -109,7 +109,7 @@ public class MainBehaviour : MonoBehaviour
             start_btn.transform.position = new Vector3(-1000, 0, 10);
             start_btn.SetEnabled(false);
         };
-        ConnnectToTwitch();
+        ConnectToTwitch();
     }
     private void StartRaffle()
     {
@@ -305,7 +305,7 @@ public class MainBehaviour : MonoBehaviour
         double total_seconds = diff.TotalSeconds;
         // Reconnects only after the back-off delay since the last failed attempt has passed.
         if ((irc_client == null || !irc_client.Connected) && total_seconds > retry_seconds)
-            ConnnectToTwitch();
+            ConnectToTwitch();
 
         // Read chat messages.
         string message;
@@ -472,7 +472,7 @@ public class MainBehaviour : MonoBehaviour
         irc_client.Close();
     }
 
-    private void ConnnectToTwitch()
+    private void ConnectToTwitch()
     {
         print("# YHDISTETÄÄN BOTTI CHATTIIN.");
 
