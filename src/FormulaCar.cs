@@ -29,7 +29,6 @@ public class FormulaCar
         tmp.text = name;
         tmp.color = name_color;
 
-        var tmp2 = _car.GetComponentsInChildren<Renderer>();
         setColor("!body", MyColors.RandomColor());
         setColor("!helmet", MyColors.RandomColor());
         setColor("!wings", MyColors.RandomColor());
@@ -60,19 +59,19 @@ public class FormulaCar
         if (Mathf.Approximately(color.a, 0))
             return;                                 // Invalid parameter
 
-        var a = _car.GetComponentsInChildren<Renderer>();
+        var renderers = _car.GetComponentsInChildren<Renderer>();
         switch (part)
         {
             case "!body":
                 // Renderer indices depend on the prefab's child order: 2 is the body, 3 the wings
                 // and 4 the helmet.
-                a[2].material.color = color;
+                renderers[2].material.color = color;
                 break;
             case "!helmet":
-                a[4].material.color = color;
+                renderers[4].material.color = color;
                 break;
             case "!wings":
-                a[3].material.color = color;
+                renderers[3].material.color = color;
                 break;
             default:
                 return;                             // Invalid parameter

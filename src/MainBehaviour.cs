@@ -193,48 +193,48 @@ public class MainBehaviour : MonoBehaviour
             // renderers in display order.
             string time_str = span.ToString("mm\\:ss\\.ff");                                 // DEBUG: Update clock
 
-            SpriteRenderer[] gameobjects = kello.GetComponentsInChildren<SpriteRenderer>(); // Change sprites based on number
+            SpriteRenderer[] renderers = kello.GetComponentsInChildren<SpriteRenderer>();   // Change sprites based on number
             for (int i = 0; i < time_str.Length; i++)                                       // Obviously better way of doing this, but no time
             {                                                                               // to either setup proper art or do it properly.
                 switch (time_str[i])
                 {
                     case '0':
-                        gameobjects[i].sprite = Digit0Sprite;
+                        renderers[i].sprite = Digit0Sprite;
                         break;
                     case '1':
-                        gameobjects[i].sprite = Digit1Sprite;
+                        renderers[i].sprite = Digit1Sprite;
                         break;
                     case '2':
-                        gameobjects[i].sprite = Digit2Sprite;
+                        renderers[i].sprite = Digit2Sprite;
                         break;
                     case '3':
-                        gameobjects[i].sprite = Digit3Sprite;
+                        renderers[i].sprite = Digit3Sprite;
                         break;
                     case '4':
-                        gameobjects[i].sprite = Digit4Sprite;
+                        renderers[i].sprite = Digit4Sprite;
                         break;
                     case '5':
-                        gameobjects[i].sprite = Digit5Sprite;
+                        renderers[i].sprite = Digit5Sprite;
                         break;
                     case '6':
-                        gameobjects[i].sprite = Digit6Sprite;
+                        renderers[i].sprite = Digit6Sprite;
                         break;
                     case '7':
-                        gameobjects[i].sprite = Digit7Sprite;
+                        renderers[i].sprite = Digit7Sprite;
                         break;
                     case '8':
-                        gameobjects[i].sprite = Digit8Sprite;
+                        renderers[i].sprite = Digit8Sprite;
                         break;
                     case '9':
-                        gameobjects[i].sprite = Digit9Sprite;
+                        renderers[i].sprite = Digit9Sprite;
                         break;
                     case ':':
-                        gameobjects[i].sprite = colon;
+                        renderers[i].sprite = colon;
                         break;
                     default:
                         // Any other character, here only the decimal point, uses the period
                         // sprite.
-                        gameobjects[i].sprite = period;
+                        renderers[i].sprite = period;
                         break;
                 }
             }
