@@ -265,7 +265,7 @@ public class MainBehaviour : MonoBehaviour
 
             // Find the furthest car immediately after updating velocity
             // This'll be the position for the camera to follow.
-            max_x = System.Math.Max(max_x, f.getX());
+            max_x = Math.Max(max_x, f.getX());
 
             // If goal has been added and car is touching it, save finishing time and position
             if (goalAdded && maali_viiva.IsTouching(f.getColl()))
@@ -301,8 +301,7 @@ public class MainBehaviour : MonoBehaviour
         }
 
         // Reconnect to Twitch if connection has dropped.
-        TimeSpan diff = DateTime.Now - attempt_time;
-        double total_seconds = diff.TotalSeconds;
+        double total_seconds = (DateTime.Now - attempt_time).TotalSeconds;
         // Reconnects only after the back-off delay since the last failed attempt has passed.
         if ((irc_client == null || !irc_client.Connected) && total_seconds > retry_seconds)
             ConnectToTwitch();
@@ -372,7 +371,7 @@ public class MainBehaviour : MonoBehaviour
                         if (space_idx > -1 && space_idx < message_end)
                         {
                             string part = message.Substring(idx, space_idx - idx);
-                            Color newcolor = MyColors.parseColor("" + message.Substring(space_idx + 1));
+                            Color newcolor = MyColors.parseColor(message.Substring(space_idx + 1));
                             fcar.setColor(part, newcolor);
                         }
                     }
@@ -418,7 +417,7 @@ public class MainBehaviour : MonoBehaviour
             race_started = false;
             if (irc_client != null && irc_client.Connected)
             {
-                writer.WriteLine("PRIVMSG #" + "examplechannel :Voittaja on " + fcar.Name + "! The winner is " + fcar.Name + "!");
+                writer.WriteLine("PRIVMSG #" + CHANNEL + " :Voittaja on " + fcar.Name + "! The winner is " + fcar.Name + "!");
                 writer.Flush();
             }
         }
@@ -516,12 +515,12 @@ public class MainBehaviour : MonoBehaviour
             // from the message prefix.
             writer.WriteLine("CAP REQ :twitch.tv/tags");                // Respond with capability
 
-            writer.WriteLine("PRIVMSG #examplechannel :Arvonta on alkamassa! Osallistu kirjoittamalla chattiin !join. Vaihda hahmon väriä komennoilla: !helmet, !body, !wings. Esimerkiksi: !helmet red, tai värikoodilla: !body #ffaa00");
+            writer.WriteLine("PRIVMSG #" + CHANNEL + " :Arvonta on alkamassa! Osallistu kirjoittamalla chattiin !join. Vaihda hahmon väriä komennoilla: !helmet, !body, !wings. Esimerkiksi: !helmet red, tai värikoodilla: !body #ffaa00");
             writer.Flush();
             // Pause between the two announcements so the server doesn't drop the second; this
             // blocks the main thread.
             Thread.Sleep(1500);
-            writer.WriteLine("PRIVMSG #examplechannel :Raffle is starting! Write !join to the chat to participate. Change character's color by using commands: !helmet, !body, !wings. For example: !helmet red, or with color code: !body #ffaa00");
+            writer.WriteLine("PRIVMSG #" + CHANNEL + " :Raffle is starting! Write !join to the chat to participate. Change character's color by using commands: !helmet, !body, !wings. For example: !helmet red, or with color code: !body #ffaa00");
             writer.Flush();
             print("# ARVONTAAN OSALLISTUMINEN AVATTU");
         }

@@ -23,7 +23,7 @@ public class MyColors
                     return new Color();
 
                 // Each pair is scaled to 0–1, for example "ff" gives 255/255 = 1.
-                vec[i] = (float)tmp_val / 255.0f;
+                vec[i] = tmp_val / 255.0f;
             }
         }
         else
