@@ -13,7 +13,7 @@ public class JobTests : SceneTest
     private readonly TextWriter console = Console.Out;
 
     [Fact]
-    public void J1ConnectsLogsInAndAnnounces()
+    public void ConnectsLogsInAndAnnounces()
     {
         StartWithChat();
 
@@ -24,7 +24,7 @@ public class JobTests : SceneTest
     }
 
     [Fact]
-    public void J2RetriesWithBackOffUntilTheChatIsUp()
+    public void RetriesWithBackOffUntilTheChatIsUp()
     {
         StringWriter printed = new StringWriter();
         Console.SetOut(printed);
@@ -36,7 +36,7 @@ public class JobTests : SceneTest
     }
 
     [Fact]
-    public void J3JoinAddsOneCarPerViewerOnTheGrid()
+    public void JoinAddsOneCarPerViewerOnTheGrid()
     {
         StartWithChat();
         Assert.False(StartButton.enabledSelf);
@@ -61,7 +61,7 @@ public class JobTests : SceneTest
     }
 
     [Fact]
-    public void J4RecoloursTheSendersOwnCar()
+    public void RecoloursTheSendersOwnCar()
     {
         StartWithChat();
         chat.Type("viewer1 #1E90FF !join");
@@ -84,7 +84,7 @@ public class JobTests : SceneTest
     }
 
     [Fact]
-    public void J5JumpAddsATestPlayer()
+    public void JumpAddsATestPlayer()
     {
         Engine.Command("jump");
         Engine.Step();
@@ -97,7 +97,7 @@ public class JobTests : SceneTest
     }
 
     [Fact]
-    public void J6StartRacesTheCarsWithTheCameraAndClock()
+    public void StartRacesTheCarsWithTheCameraAndClock()
     {
         StartWithChat();
         chat.Type("viewer1 #1E90FF !join");
@@ -121,7 +121,7 @@ public class JobTests : SceneTest
     }
 
     [Fact]
-    public void J7BushesAheadAndHiddenBehind()
+    public void BushesAheadAndHiddenBehind()
     {
         Engine.Step();
         GameObject[] first = GameObject.FindObjectsOfType<Destroyer>().Select(d => d.gameObject).ToArray();
@@ -139,7 +139,7 @@ public class JobTests : SceneTest
     }
 
     [Fact]
-    public void J8FinishListsEachCarOnceAndNamesTheWinner()
+    public void FinishListsEachCarOnceAndNamesTheWinner()
     {
         StartWithChat();
         chat.Type("viewer1 #1E90FF !join");
@@ -170,7 +170,7 @@ public class JobTests : SceneTest
     }
 
     [Fact]
-    public void J9PingIsAnsweredWithPong()
+    public void PingIsAnsweredWithPong()
     {
         StartWithChat();
 
@@ -185,7 +185,7 @@ public class JobTests : SceneTest
     }
 
     [Fact]
-    public void J10QuitClosesTheChatConnection()
+    public void QuitClosesTheChatConnection()
     {
         StartWithChat();
 
